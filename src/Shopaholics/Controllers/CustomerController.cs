@@ -43,7 +43,7 @@ namespace Shopaholics.Controllers
                 s.Orders.Add(a);
                 s.SaveChanges();
                 i.Stock = i.Stock - a.Quantity;
-                s.Entry(i).State = System.Data.EntityState.Modified;
+                s.Entry(i).State = System.Data.Entity.EntityState.Modified;
                 s.SaveChanges();
                 return View(a);
             }

@@ -1,0 +1,9 @@
+namespace Shopaholics.Models
+{
+    public class Category
+    {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for WebActivatorEx, which NuGet does not serve here: runs the start methods that this assembly names
+// before the application starts, and its shutdown methods when the last HttpApplication is disposed.
+using System;
+using System.Threading;
+using System.Web;
+using Microsoft.Web.Infrastructure.DynamicModuleHelper;
+
+[assembly: PreApplicationStartMethod(typeof(WebActivatorEx.ActivationManager), "Run")]
+
+namespace WebActivatorEx
+{
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public class PreApplicationStartMethodAttribute : Attribute
+    {
+        public PreApplicationStartMethodAttribute(Type type, string methodName)
+        {
+            Type = type;
+            MethodName = methodName;
+        }
+
+        public Type Type { get; private set; }
+
+        public string MethodName { get; private set; }
+    }
+
+    public class ApplicationShutdownMethodAttribute : PreApplicationStartMethodAttribute
+    {
+        public ApplicationShutdownMethodAttribute(Type type, string methodName)
+            : base(type, methodName)
+        {
+        }
+    }
+
+    public class ActivationManager : IHttpModule
+    {
+        private static int applications;
+
+        public static void Run()
+        {
+            Invoke(false);
+            DynamicModuleUtility.RegisterModule(typeof(ActivationManager));
+        }
+
+        private static void Invoke(bool shutdown)
+        {
+            foreach (PreApplicationStartMethodAttribute a in typeof(ActivationManager).Assembly.GetCustomAttributes(typeof(PreApplicationStartMethodAttribute), false))
+            {
+                if (a is ApplicationShutdownMethodAttribute == shutdown)
+                {
+                    a.Type.GetMethod(a.MethodName).Invoke(null, null);
+                }
+            }
+        }
+
+        public void Init(HttpApplication context)
+        {
+            Interlocked.Increment(ref applications);
+        }
+
+        public void Dispose()
+        {
+            if (Interlocked.Decrement(ref applications) == 0)
+            {
+                Invoke(true);
+            }
+        }
+    }
+}
