@@ -17,53 +17,47 @@ namespace Ninject
 
     public class StandardKernel : IKernel
     {
-        private readonly Dictionary<Type, Func<object>> bindings = new Dictionary<Type, Func<object>>();
+        internal readonly Dictionary<Type, Func<object>> Bindings = new Dictionary<Type, Func<object>>();
 
         public BindingBuilder<T> Bind<T>()
         {
-            return new BindingBuilder<T>(this, bindings);
+            return new BindingBuilder<T>(this);
         }
 
         public object Get(Type service)
         {
             Func<object> create;
-            if (bindings.TryGetValue(service, out create))
-            {
+            if (Bindings.TryGetValue(service, out create))
                 return create();
-            }
             if (service.IsInterface || service.IsAbstract)
-            {
                 return null;
-            }
             var constructor = service.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
             return constructor.Invoke(constructor.GetParameters().Select(p => Get(p.ParameterType)).ToArray());
         }
 
         public void Dispose()
         {
-            bindings.Clear();
+            Bindings.Clear();
         }
     }
 
     public class BindingBuilder<T>
     {
-        private readonly IKernel kernel;
-        private readonly Dictionary<Type, Func<object>> bindings;
+        private readonly StandardKernel kernel;
 
-        public BindingBuilder(IKernel kernel, Dictionary<Type, Func<object>> bindings)
+        public BindingBuilder(StandardKernel kernel)
         {
             this.kernel = kernel;
-            this.bindings = bindings;
         }
 
         public void To<TImplementation>() where TImplementation : T
         {
-            bindings[typeof(T)] = () => kernel.Get(typeof(TImplementation));
+            kernel.Bindings[typeof(T)] = () => kernel.Get(typeof(TImplementation));
         }
 
         public void ToMethod(Func<IKernel, T> method)
         {
-            bindings[typeof(T)] = () => method(kernel);
+            kernel.Bindings[typeof(T)] = () => method(kernel);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for an Entity Framework 6 provider for SQLite (none that loads on Arm is served here): turns EF's command
-// trees into SQLite's SQL and runs them through Mono.Data.Sqlite, for the queries and changes that the shop makes.
+// trees into SQLite's SQL for Mono.Data.Sqlite, as far as the shop's queries and changes need.
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -26,9 +26,8 @@ namespace Mono.Data.Sqlite.EF6
     {
         private static readonly Dictionary<DbExpressionKind, string> Operators = new Dictionary<DbExpressionKind, string>
         {
-            { DbExpressionKind.Equals, " = " }, { DbExpressionKind.GreaterThan, " > " },
-            { DbExpressionKind.GreaterThanOrEquals, " >= " }, { DbExpressionKind.LessThan, " < " },
-            { DbExpressionKind.LessThanOrEquals, " <= " }, { DbExpressionKind.And, " AND " }, { DbExpressionKind.Or, " OR " }
+            { DbExpressionKind.Equals, " = " }, { DbExpressionKind.GreaterThan, " > " }, { DbExpressionKind.GreaterThanOrEquals, " >= " },
+            { DbExpressionKind.LessThan, " < " }, { DbExpressionKind.LessThanOrEquals, " <= " }, { DbExpressionKind.And, " AND " }, { DbExpressionKind.Or, " OR " }
         };
 
         protected override string GetDbProviderManifestToken(DbConnection connection)
@@ -43,104 +42,90 @@ namespace Mono.Data.Sqlite.EF6
 
         protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree)
         {
-            var command = new SqliteCommand();
+            var command = new SqliteCommand(Sql(commandTree));
             foreach (var p in commandTree.Parameters)
-            {
                 command.Parameters.Add(new SqliteParameter(p.Key));
-            }
-            command.CommandText = Sql(commandTree, command);
             return CreateCommandDefinition(command);
         }
 
-        private static string Sql(DbCommandTree tree, SqliteCommand command)
+        private static string Sql(DbCommandTree tree)
         {
             var query = tree as DbQueryCommandTree;
             if (query != null)
-            {
-                return Sql(query.Query, command);
-            }
+                return Sql(query.Query);
             var change = (DbModificationCommandTree)tree;
-            string table = Quote(((DbScanExpression)change.Target.Expression).Target.Table) + " AS " + Quote(change.Target.VariableName);
+            var table = Quote(((DbScanExpression)change.Target.Expression).Target.Table) + " AS " + Quote(change.Target.VariableName);
             var insert = tree as DbInsertCommandTree;
             if (insert != null)
-            {
-                var sets = insert.SetClauses.Cast<DbSetClause>();
-                return "INSERT INTO " + table + " (" + string.Join(", ", sets.Select(s => Quote(((DbPropertyExpression)s.Property).Property.Name)))
-                    + ") VALUES (" + string.Join(", ", sets.Select(s => Sql(s.Value, command))) + ")"
-                    + (insert.Returning == null ? "" : "; SELECT " + Columns(insert.Returning, command) + " FROM " + table + " WHERE rowid = last_insert_rowid()");
-            }
+                return "INSERT INTO " + table + " (" + Join(insert.SetClauses, s => Quote(((DbPropertyExpression)s.Property).Property.Name))
+                    + ") VALUES (" + Join(insert.SetClauses, s => Sql(s.Value)) + ")"
+                    + (insert.Returning == null ? "" : "; SELECT " + Columns(insert.Returning) + " FROM " + table + " WHERE rowid = last_insert_rowid()");
             var update = tree as DbUpdateCommandTree;
             if (update != null)
-            {
-                return "UPDATE " + table + " SET " + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(
-                    s => Quote(((DbPropertyExpression)s.Property).Property.Name) + " = " + Sql(s.Value, command))) + " WHERE " + Sql(update.Predicate, command);
-            }
-            return "DELETE FROM " + table + " WHERE " + Sql(((DbDeleteCommandTree)tree).Predicate, command);
+                return "UPDATE " + table + " SET " + Join(update.SetClauses, s => Quote(((DbPropertyExpression)s.Property).Property.Name) + " = " + Sql(s.Value))
+                    + " WHERE " + Sql(update.Predicate);
+            return "DELETE FROM " + table + " WHERE " + Sql(((DbDeleteCommandTree)tree).Predicate);
         }
 
-        private static string Sql(DbExpression e, SqliteCommand command)
+        private static string Sql(DbExpression e)
         {
             string op;
             if (Operators.TryGetValue(e.ExpressionKind, out op))
-            {
-                var b = (DbBinaryExpression)e;
-                return "(" + Sql(b.Left, command) + op + Sql(b.Right, command) + ")";
-            }
+                return "(" + Sql(((DbBinaryExpression)e).Left) + op + Sql(((DbBinaryExpression)e).Right) + ")";
             switch (e.ExpressionKind)
             {
                 case DbExpressionKind.Scan:
                     return "SELECT * FROM " + Quote(((DbScanExpression)e).Target.Table);
                 case DbExpressionKind.Filter:
                     var filter = (DbFilterExpression)e;
-                    return "SELECT * FROM " + From(filter.Input.Expression, filter.Input.VariableName, command) + " WHERE " + Sql(filter.Predicate, command);
+                    return "SELECT * FROM " + From(filter.Input.Expression, filter.Input.VariableName) + " WHERE " + Sql(filter.Predicate);
                 case DbExpressionKind.Project:
                     var project = (DbProjectExpression)e;
-                    return "SELECT " + Columns(project.Projection, command) + " FROM " + From(project.Input.Expression, project.Input.VariableName, command);
+                    return "SELECT " + Columns(project.Projection) + " FROM " + From(project.Input.Expression, project.Input.VariableName);
                 case DbExpressionKind.Limit:
-                    var limit = (DbLimitExpression)e;
-                    return Sql(limit.Argument, command) + " LIMIT " + Sql(limit.Limit, command);
+                    return Sql(((DbLimitExpression)e).Argument) + " LIMIT " + Sql(((DbLimitExpression)e).Limit);
                 case DbExpressionKind.GroupBy:
                     var group = (DbGroupByExpression)e;
-                    var names = ((RowType)((CollectionType)group.ResultType.EdmType).TypeUsage.EdmType).Properties;
-                    return "SELECT " + string.Join(", ", group.Aggregates.Select((a, i) => ((DbFunctionAggregate)a).Function.Name + "(" + Sql(a.Arguments[0], command) + ") AS " + Quote(names[i].Name)))
-                        + " FROM " + From(group.Input.Expression, group.Input.VariableName, command);
+                    var names = ((RowType)((CollectionType)e.ResultType.EdmType).TypeUsage.EdmType).Properties;
+                    return "SELECT " + string.Join(", ", group.Aggregates.Select((a, i) => ((DbFunctionAggregate)a).Function.Name + "(" + Sql(a.Arguments[0]) + ") AS " + Quote(names[i].Name)))
+                        + " FROM " + From(group.Input.Expression, group.Input.VariableName);
                 case DbExpressionKind.Property:
-                    var property = (DbPropertyExpression)e;
-                    return Sql(property.Instance, command) + "." + Quote(property.Property.Name);
+                    return Sql(((DbPropertyExpression)e).Instance) + "." + Quote(((DbPropertyExpression)e).Property.Name);
                 case DbExpressionKind.VariableReference:
                     return Quote(((DbVariableReferenceExpression)e).VariableName);
                 case DbExpressionKind.ParameterReference:
                     return "@" + ((DbParameterReferenceExpression)e).ParameterName;
                 case DbExpressionKind.Constant:
-                    var constant = new SqliteParameter("c" + command.Parameters.Count, ((DbConstantExpression)e).Value);
-                    command.Parameters.Add(constant);
-                    return "@" + constant.ParameterName;
+                    var value = ((DbConstantExpression)e).Value;
+                    return value is int ? value.ToString() : "'" + string.Format("{0:yyyy-MM-dd HH:mm:ss}", value).Replace("'", "''") + "'";
                 case DbExpressionKind.Null:
                     return "NULL";
                 case DbExpressionKind.Not:
-                    return "NOT " + Sql(((DbNotExpression)e).Argument, command);
+                    return "NOT " + Sql(((DbNotExpression)e).Argument);
                 case DbExpressionKind.IsNull:
-                    return "(" + Sql(((DbIsNullExpression)e).Argument, command) + " IS NULL)";
+                    return "(" + Sql(((DbIsNullExpression)e).Argument) + " IS NULL)";
                 case DbExpressionKind.Function:
-                    var function = (DbFunctionExpression)e;
-                    if (function.Function.Name == "IndexOf")
-                    {
-                        return "instr(" + Sql(function.Arguments[1], command) + ", " + Sql(function.Arguments[0], command) + ")";
-                    }
+                    if (((DbFunctionExpression)e).Function.Name == "IndexOf")
+                        return "instr(" + Sql(((DbFunctionExpression)e).Arguments[1]) + ", " + Sql(((DbFunctionExpression)e).Arguments[0]) + ")";
                     break;
             }
-            throw new NotSupportedException(e.ExpressionKind + " " + e);
+            throw new NotSupportedException(e.ExpressionKind.ToString());
         }
 
-        private static string From(DbExpression input, string name, SqliteCommand command)
+        private static string From(DbExpression input, string name)
         {
-            return "(" + Sql(input, command) + ") AS " + Quote(name);
+            return "(" + Sql(input) + ") AS " + Quote(name);
         }
 
-        private static string Columns(DbExpression row, SqliteCommand command)
+        private static string Columns(DbExpression row)
         {
             var names = ((RowType)row.ResultType.EdmType).Properties;
-            return string.Join(", ", ((DbNewInstanceExpression)row).Arguments.Select((a, i) => Sql(a, command) + " AS " + Quote(names[i].Name)));
+            return string.Join(", ", ((DbNewInstanceExpression)row).Arguments.Select((a, i) => Sql(a) + " AS " + Quote(names[i].Name)));
+        }
+
+        private static string Join(IEnumerable<DbModificationClause> clauses, Func<DbSetClause, string> part)
+        {
+            return string.Join(", ", clauses.Cast<DbSetClause>().Select(part));
         }
 
         private static string Quote(string name)
@@ -152,13 +137,11 @@ namespace Mono.Data.Sqlite.EF6
     public class SqliteProviderManifest : DbXmlEnabledProviderManifest
     {
         public SqliteProviderManifest()
-            : base(XmlReader.Create(new StringReader(
-                "<ProviderManifest Namespace='SQLite' xmlns='http://schemas.microsoft.com/ado/2006/04/edm/providermanifest'><Types>"
-                + "<Type Name='int' PrimitiveTypeKind='Int32' />"
-                + "<Type Name='text' PrimitiveTypeKind='String'><FacetDescriptions><MaxLength DefaultValue='2147483647' Constant='true' /><Unicode DefaultValue='true' Constant='true' />"
-                + "<FixedLength DefaultValue='false' Constant='true' /></FacetDescriptions></Type>"
-                + "<Type Name='datetime' PrimitiveTypeKind='DateTime'><FacetDescriptions><Precision DefaultValue='7' Constant='true' /></FacetDescriptions></Type>"
-                + "</Types></ProviderManifest>")))
+            : base(XmlReader.Create(new StringReader("<ProviderManifest Namespace='SQLite' xmlns='http://schemas.microsoft.com/ado/2006/04/edm/providermanifest'><Types>"
+                + "<Type Name='int' PrimitiveTypeKind='Int32' /><Type Name='text' PrimitiveTypeKind='String'><FacetDescriptions>"
+                + "<MaxLength DefaultValue='2147483647' Constant='true' /><Unicode DefaultValue='true' Constant='true' /><FixedLength DefaultValue='false' Constant='true' />"
+                + "</FacetDescriptions></Type><Type Name='datetime' PrimitiveTypeKind='DateTime'><FacetDescriptions><Precision DefaultValue='7' Constant='true' />"
+                + "</FacetDescriptions></Type></Types></ProviderManifest>")))
         {
         }
 

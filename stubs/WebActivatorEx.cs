@@ -12,15 +12,14 @@ namespace WebActivatorEx
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public class PreApplicationStartMethodAttribute : Attribute
     {
+        public readonly Type Type;
+        public readonly string MethodName;
+
         public PreApplicationStartMethodAttribute(Type type, string methodName)
         {
             Type = type;
             MethodName = methodName;
         }
-
-        public Type Type { get; private set; }
-
-        public string MethodName { get; private set; }
     }
 
     public class ApplicationShutdownMethodAttribute : PreApplicationStartMethodAttribute
@@ -44,12 +43,8 @@ namespace WebActivatorEx
         private static void Invoke(bool shutdown)
         {
             foreach (PreApplicationStartMethodAttribute a in typeof(ActivationManager).Assembly.GetCustomAttributes(typeof(PreApplicationStartMethodAttribute), false))
-            {
                 if (a is ApplicationShutdownMethodAttribute == shutdown)
-                {
                     a.Type.GetMethod(a.MethodName).Invoke(null, null);
-                }
-            }
         }
 
         public void Init(HttpApplication context)
@@ -60,9 +55,7 @@ namespace WebActivatorEx
         public void Dispose()
         {
             if (Interlocked.Decrement(ref applications) == 0)
-            {
                 Invoke(true);
-            }
         }
     }
 }

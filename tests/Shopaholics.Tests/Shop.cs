@@ -1,9 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
+using System.Linq;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Shopaholics.Tests
@@ -11,9 +12,9 @@ namespace Shopaholics.Tests
     // Runs the README's start command, waits for the first page, and ends it with its whole process tree.
     public class Shop : IDisposable
     {
-        public static readonly string Root = FindRoot();
+        private static readonly string Root = System.IO.Path.GetFullPath(AppContext.BaseDirectory + "../../../../..");
         private static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:8080"), Timeout = TimeSpan.FromMinutes(3) };
-        private readonly Process start = Process.Start("bash", Path.Combine(Root, "start"));
+        private readonly Process start = Process.Start("bash", Root + "/start");
 
         public Shop()
         {
@@ -31,6 +32,9 @@ namespace Shopaholics.Tests
             }
         }
 
+        // Where the redirects of the last request ended.
+        public static string Path { get; private set; }
+
         public void Dispose()
         {
             start.Kill(true);
@@ -42,33 +46,43 @@ namespace Shopaholics.Tests
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
-        // GETs the path, or POSTs the form when one is given (name, value, name, value...); answers the page that the
-        // redirects end on.
-        public static (string Path, string Body) Send(string path, params string[] form)
+        // GETs the path, or POSTs the form (name, value, ...) when one is given; answers the page.
+        public static string Send(string path, params string[] form)
         {
-            var fields = new List<KeyValuePair<string, string>>();
-            for (var i = 0; i < form.Length; i += 2)
+            var fields = new FormUrlEncodedContent(Enumerable.Range(0, form.Length / 2).ToDictionary(i => form[2 * i], i => form[2 * i + 1]));
+            return Read(form.Length == 0 ? Client.GetAsync(path) : Client.PostAsync(path, fields));
+        }
+
+        // Adds an item, with an image, through the admin's form; answers its Id.
+        public static string AddItem(string name, string category, int price, int stock)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var field in new[] { "Name", name, "Category", category, "Price", "" + price, "Stock", "" + stock, "Description", name + " described" }.Chunk(2))
             {
-                fields.Add(new KeyValuePair<string, string>(form[i], form[i + 1]));
+                form.Add(new StringContent(field[1]), field[0]);
             }
-            var response = (form.Length == 0 ? Client.GetAsync(path) : Client.PostAsync(path, new FormUrlEncodedContent(fields))).GetAwaiter().GetResult();
-            response.EnsureSuccessStatusCode();
-            return (response.RequestMessage.RequestUri.PathAndQuery, response.Content.ReadAsStringAsync().Result);
+            form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "image", name + ".png");
+            Read(Client.PostAsync("/Admin/Add1", form));
+            return Find(Send("/Home/Category?CategoryName=" + category), name + ":.*?AddtoCart/(\\d+)");
+        }
+
+        // The first group of the pattern in the page, or the whole match when it has none.
+        public static string Find(string page, string pattern)
+        {
+            var match = Regex.Match(page, pattern, RegexOptions.Singleline);
+            return match.Groups[match.Groups.Count - 1].Value.Replace("&amp;", "&");
         }
 
         public static void Sql(string command)
         {
-            Process.Start("sqlite3", new[] { Path.Combine(Root, "src/Shopaholics/App_Data/Shopaholics.sqlite"), command }).WaitForExit();
+            Process.Start("sqlite3", new[] { Root + "/src/Shopaholics/App_Data/Shopaholics.sqlite", command }).WaitForExit();
         }
 
-        private static string FindRoot()
+        private static string Read(Task<HttpResponseMessage> request)
         {
-            var dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "start")))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            return dir;
+            var response = request.GetAwaiter().GetResult().EnsureSuccessStatusCode();
+            Path = response.RequestMessage.RequestUri.PathAndQuery;
+            return response.Content.ReadAsStringAsync().Result;
         }
     }
 

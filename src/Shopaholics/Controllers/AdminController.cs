@@ -74,12 +74,12 @@ namespace Shopaholics.Controllers
                 var hpf = Request.Files[n];
                 if (n == 0)
                 {
-                    hpf.SaveAs(Server.MapPath("~\\Images\\" + hpf.FileName));
+                    hpf.SaveAs(Server.MapPath("~/Images/" + hpf.FileName));
                     i.Image = hpf.FileName;
                 }
                 else
                 {
-                    hpf.SaveAs(Server.MapPath("~\\Images\\" + i.Name + "_." + words[1]));
+                    hpf.SaveAs(Server.MapPath("~/Images/" + i.Name + "_." + words[1]));
                 }
 
                 rep.Add(i);

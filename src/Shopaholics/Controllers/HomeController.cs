@@ -287,7 +287,7 @@ namespace Shopaholics.Controllers
         
         public ActionResult AddtoCart(Item i)
         {
-            return RedirectToAction("Customer/Index", i);
+            return RedirectToAction("Index", "Customer", new { ItemId = i.Id });
         }
 
         

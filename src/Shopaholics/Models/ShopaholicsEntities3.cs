@@ -9,11 +9,6 @@ namespace Shopaholics.Models
             Database.SetInitializer<ShopaholicsEntities3>(null);
         }
 
-        public ShopaholicsEntities3()
-            : base("name=ShopaholicsEntities3")
-        {
-        }
-
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             modelBuilder.Entity<Order>().HasRequired(o => o.CustDetail).WithMany().HasForeignKey(o => o.CustId);
