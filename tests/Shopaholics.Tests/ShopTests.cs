@@ -106,9 +106,10 @@ namespace Shopaholics.Tests
         public void AdminSignsInWithTheRightPasswordOnly()
         {
             var email = Unique("admin");
+            Send("/Admin/Cat", "Name", email);
             Sql("INSERT INTO Admins (Name, Email, Password) VALUES ('a', '" + email + "', 'secret')");
             Assert.Contains("action=\"/Admin/SignIn\"", Send("/Admin/SignIn", "Email", email, "Password", "bad"));
-            Assert.Contains("href=\"/Admin/Category1?CategoryName=Deals\"", Send("/Admin/SignIn", "Email", email, "Password", "secret"));
+            Assert.Contains("href=\"/Admin/Category1?CategoryName=" + email + "\"", Send("/Admin/SignIn", "Email", email, "Password", "secret"));
             Assert.Equal("/Admin", Path);
             Assert.Contains("href=\"/Admin/Customers\"", Send("/Admin/DelOrder"));
             Assert.Contains("action=\"/Admin/Cat\"", Send("/Admin/Category"));
