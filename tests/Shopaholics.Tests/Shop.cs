@@ -63,7 +63,7 @@ namespace Shopaholics.Tests
             }
             form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "image", name + ".png");
             Read(Client.PostAsync("/Admin/Add1", form));
-            return Find(Send("/Home/Category?CategoryName=" + category), name + ":.*?AddtoCart/(\\d+)");
+            return Find(Send("/Home/Category?CategoryName=" + category), name + ":.*?AddtoCart\\?Id=(\\d+)");
         }
 
         // The first group of the pattern in the page, or the whole match when it has none.

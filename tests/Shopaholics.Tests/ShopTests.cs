@@ -84,7 +84,7 @@ namespace Shopaholics.Tests
             var category = Unique("Cat");
             var name = Unique("Item");
             var id = AddItem(name, category, 7, 5);
-            var page = Send("/Home/AddtoCart/" + id);
+            var page = Send("/Home/AddtoCart?Id=" + id);
             Assert.Equal("/Customer?ItemId=" + id, Path);
             page = Send("/Customer/Order", "Name", "Bob", "Address", "Street", "Phone", "5", "ItemId", Find(page, "ItemId\" value=\"(\\d+)"));
             Assert.Contains(name + ": 5 in stock", page);
