@@ -15,8 +15,9 @@ namespace Shopaholics.Tests
             Send("/Admin/Cat", "Name", name);
             foreach (var page in new[] { "/", "/Home/Home", "/Home/Empty", "/Home/Category?CategoryName=" + name })
             {
-                Assert.Contains("href=\"/Home/Category?CategoryName=" + name + "\"", Send(page));
-                Assert.DoesNotContain("CategoryName=Deals", Send(page));
+                var body = Send(page);
+                Assert.Contains("href=\"/Home/Category?CategoryName=" + name + "\"", body);
+                Assert.DoesNotContain("CategoryName=Deals", body);
             }
         }
 
