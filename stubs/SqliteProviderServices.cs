@@ -1,5 +1,5 @@
-// Stand-in for an Entity Framework 6 provider for SQLite (none that loads on Arm is served here): turns EF's command
-// trees into SQLite's SQL for Mono.Data.Sqlite, as far as the shop's queries and changes need.
+// Stand-in for an Entity Framework 6 provider for SQLite: turns EF's command trees into SQLite's SQL for
+// Mono.Data.Sqlite, as far as the shop's queries and changes need.
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -27,7 +27,7 @@ namespace Mono.Data.Sqlite.EF6
         private static readonly Dictionary<DbExpressionKind, string> Operators = new Dictionary<DbExpressionKind, string>
         {
             { DbExpressionKind.Equals, " = " }, { DbExpressionKind.GreaterThan, " > " }, { DbExpressionKind.GreaterThanOrEquals, " >= " },
-            { DbExpressionKind.LessThan, " < " }, { DbExpressionKind.LessThanOrEquals, " <= " }, { DbExpressionKind.And, " AND " }, { DbExpressionKind.Or, " OR " }
+            { DbExpressionKind.LessThanOrEquals, " <= " }, { DbExpressionKind.And, " AND " }, { DbExpressionKind.Or, " OR " }
         };
 
         protected override string GetDbProviderManifestToken(DbConnection connection)

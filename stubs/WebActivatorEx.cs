@@ -1,9 +1,7 @@
 // Stand-in for WebActivatorEx, which NuGet does not serve here: runs the start methods that this assembly names
-// before the application starts, and its shutdown methods when the last HttpApplication is disposed.
+// before the application starts, and its shutdown methods when the application's domain unloads.
 using System;
-using System.Threading;
 using System.Web;
-using Microsoft.Web.Infrastructure.DynamicModuleHelper;
 
 [assembly: PreApplicationStartMethod(typeof(WebActivatorEx.ActivationManager), "Run")]
 
@@ -30,14 +28,12 @@ namespace WebActivatorEx
         }
     }
 
-    public class ActivationManager : IHttpModule
+    public static class ActivationManager
     {
-        private static int applications;
-
         public static void Run()
         {
             Invoke(false);
-            DynamicModuleUtility.RegisterModule(typeof(ActivationManager));
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => Invoke(true);
         }
 
         private static void Invoke(bool shutdown)
@@ -45,17 +41,6 @@ namespace WebActivatorEx
             foreach (PreApplicationStartMethodAttribute a in typeof(ActivationManager).Assembly.GetCustomAttributes(typeof(PreApplicationStartMethodAttribute), false))
                 if (a is ApplicationShutdownMethodAttribute == shutdown)
                     a.Type.GetMethod(a.MethodName).Invoke(null, null);
-        }
-
-        public void Init(HttpApplication context)
-        {
-            Interlocked.Increment(ref applications);
-        }
-
-        public void Dispose()
-        {
-            if (Interlocked.Decrement(ref applications) == 0)
-                Invoke(true);
         }
     }
 }
