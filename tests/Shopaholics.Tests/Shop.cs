@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Shopaholics.Tests
 {
-    // Runs the README's start command, waits for the first page, and ends it with its whole process tree.
+    // Runs the README's start command, waits for the first page, signs in an admin, and ends it with its whole process tree.
     public class Shop : IDisposable
     {
         private static readonly string Root = System.IO.Path.GetFullPath(AppContext.BaseDirectory + "../../../../..");
@@ -23,6 +23,8 @@ namespace Shopaholics.Tests
                 try
                 {
                     Send("/");
+                    Sql("INSERT INTO Admins (Email, Password) VALUES ('admin', 'pw')");
+                    Send("/Admin/SignIn", "Email", "admin", "Password", "pw");
                     return;
                 }
                 catch (HttpRequestException) when (tries < 300)
@@ -53,7 +55,7 @@ namespace Shopaholics.Tests
             return Read(form.Length == 0 ? Client.GetAsync(path) : Client.PostAsync(path, fields));
         }
 
-        // Adds an item, with an image, through the admin's form; answers its Id.
+        // Adds an item, with two images, through the admin's form; answers its Id.
         public static string AddItem(string name, string category, int price, int stock)
         {
             var form = new MultipartFormDataContent();
@@ -62,6 +64,7 @@ namespace Shopaholics.Tests
                 form.Add(new StringContent(field[1]), field[0]);
             }
             form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "image", name + ".png");
+            form.Add(new ByteArrayContent(new byte[] { 4 }), "image", "b.png");
             Read(Client.PostAsync("/Admin/Add1", form));
             return Find(Send("/Home/Category?CategoryName=" + category), name + ":.*?AddtoCart\\?Id=(\\d+)");
         }

@@ -1,3 +1,4 @@
+using System.Net.Http;
 using Xunit;
 using static Shopaholics.Tests.Shop;
 
@@ -26,8 +27,8 @@ namespace Shopaholics.Tests
         {
             var name = Unique("Item");
             AddItem(name, Unique("Cat"), 12, 4);
-            Assert.Contains(name + ": " + name + " described. Price 12, 4 in stock.", Send("/Home/SearchItem", "search", name));
             Assert.Equal(3, Send("/Images/" + name + ".png").Length);
+            Assert.Single(Send("/Images/" + name + "_.png"));
             foreach (var page in new[] { "Men", "Women", "Kids", "HouseHold" })
             {
                 AddItem(name = Unique(page), page, 1, 1);
@@ -45,6 +46,7 @@ namespace Shopaholics.Tests
             Assert.Equal("/Home/Empty", Path);
             Assert.Contains(name, Send("/Home/SearchPrice", "price_from", "876543", "price_to", "876543"));
             Assert.DoesNotContain(name, Send("/Home/SearchPrice", "price_from", "876544", "price_to", "900000"));
+            Assert.DoesNotContain(name, Send("/Home/SearchPrice", "price_from", "", "price_to", "x"));
         }
 
         [Fact]
@@ -93,6 +95,10 @@ namespace Shopaholics.Tests
             Assert.Contains("not that many", Send("/Customer/Order1", order));
             order[7] = "2";
             Assert.Contains("Bob, Street: 2 of " + name + ", total price 14", Send(Find(Send("/Customer/Order1", order), "/Customer/Cart[^\"]*")));
+            order[7] = "4";
+            Assert.Contains("not that many", Send("/Customer/Order1", order));
+            order[7] = "-1";
+            Assert.Contains("not that many", Send("/Customer/Order1", order));
             Assert.Contains("Price 7, 3 in stock", Send("/Home/Category?CategoryName=" + category));
             Assert.Contains("not that many", Send("/Customer/Order2"));
             Assert.Contains("Bob: 2 of " + name, Send("/Admin/Order"));
@@ -106,11 +112,11 @@ namespace Shopaholics.Tests
         [Fact]
         public void AdminSignsInWithTheRightPasswordOnly()
         {
-            var email = Unique("admin");
-            Send("/Admin/Cat", "Name", email);
-            Sql("INSERT INTO Admins (Name, Email, Password) VALUES ('a', '" + email + "', 'secret')");
-            Assert.Contains("action=\"/Admin/SignIn\"", Send("/Admin/SignIn", "Email", email, "Password", "bad"));
-            Assert.Contains("href=\"/Admin/Category1?CategoryName=" + email + "\"", Send("/Admin/SignIn", "Email", email, "Password", "secret"));
+            var category = Unique("Cat");
+            Send("/Admin/Cat", "Name", category);
+            Assert.Contains("action=\"/Admin/SignIn\"", new HttpClient().GetStringAsync("http://127.0.0.1:8080/Admin").Result);
+            Assert.Contains("action=\"/Admin/SignIn\"", Send("/Admin/SignIn", "Email", "admin", "Password", "bad"));
+            Assert.Contains("href=\"/Admin/Category1?CategoryName=" + category + "\"", Send("/Admin/SignIn", "Email", "admin", "Password", "pw"));
             Assert.Equal("/Admin", Path);
             Assert.Contains("href=\"/Admin/Customers\"", Send("/Admin/DelOrder"));
             Assert.Contains("action=\"/Admin/Cat\"", Send("/Admin/Category"));

@@ -1,5 +1,6 @@
 using Shopaholics.Models;
 using System;
+using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
@@ -12,6 +13,11 @@ namespace Shopaholics.Controllers
         public AdminController(IItemRepository r)
         {
             rep = r;
+        }
+        protected override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            if (Session["Admin"] == null && filterContext.ActionDescriptor.ActionName != "SignIn")
+                filterContext.Result = RedirectToAction("SignIn");
         }
         public ActionResult Index()
         {
@@ -28,6 +34,7 @@ namespace Shopaholics.Controllers
                 Session["Password"] = a.Password;
                 Session["Email"] = a.Email;
                 Session["Name"] = a.Name;
+                Session["Admin"] = true;
                 return RedirectToAction("Index");
             }
             return View();
@@ -74,16 +81,14 @@ namespace Shopaholics.Controllers
                 var hpf = Request.Files[n];
                 if (n == 0)
                 {
-                    hpf.SaveAs(Server.MapPath("~/Images/" + hpf.FileName));
-                    i.Image = hpf.FileName;
+                    i.Image = Path.GetFileName(hpf.FileName);
+                    hpf.SaveAs(Server.MapPath("~/Images/" + i.Image));
+                    rep.Add(i);
                 }
                 else
                 {
                     hpf.SaveAs(Server.MapPath("~/Images/" + i.Name + "_." + words[1]));
                 }
-
-                rep.Add(i);
-                return RedirectToAction("Index");
             }
             return RedirectToAction("Index");
         }

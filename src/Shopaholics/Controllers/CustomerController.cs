@@ -38,7 +38,7 @@ namespace Shopaholics.Controllers
             int Stock = int.Parse(Request["Stock"]);
             Item i = s.Items.First(x => x.Id == a.ItemId);
             ViewBag.Item = i;
-            if (a.Quantity <= Stock)
+            if (a.Quantity > 0 && a.Quantity <= i.Stock)
             {
                 s.Orders.Add(a);
                 s.SaveChanges();

@@ -222,8 +222,8 @@ namespace Shopaholics.Controllers
                 .Where(y => y.Name != "Deals");
             ViewBag.List = cat.ToList();
 
-            int f = int.Parse(Request["price_from"]);
-            int t = int.Parse(Request["price_to"]);
+            int.TryParse(Request["price_from"], out int f);
+            int.TryParse(Request["price_to"], out int t);
 
             var i = Shopaholics.Items
                 .Select(x => x)
