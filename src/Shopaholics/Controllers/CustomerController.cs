@@ -52,7 +52,6 @@ namespace Shopaholics.Controllers
         }
         public ActionResult Order2(Order a)
         {
-             ShopaholicsEntities3 sContext = new ShopaholicsEntities3();
             return View(a);
         }
         public ActionResult Cart(Order a)

@@ -23,7 +23,7 @@ namespace Shopaholics.Controllers
             {
                 var cat = c.Categories
                 .Select(x => x)
-                .Where(y => y.Name != "Deals"); ;
+                .Where(y => y.Name != "Deals");
 
                 return View(cat.ToList());
             }
@@ -41,7 +41,6 @@ namespace Shopaholics.Controllers
             var cat = c.Categories
                 .Select(x => x)
                 .Where(y => y.Name != "Deals");
-            ;
             return View(cat.ToList());
         }
         public ActionResult Home()

@@ -22,8 +22,7 @@ namespace Shopaholics.Models
             {
                 try
                 {
-                    Item i = se.Items.First(x => x.Name == name);
-                    return i;
+                    return se.Items.First(x => x.Name == name);
                 }
                 catch (Exception)
                 {
