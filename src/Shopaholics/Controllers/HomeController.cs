@@ -133,7 +133,7 @@ namespace Shopaholics.Controllers
 
         public JsonResult CheckUserName()
         {
-            bool IsUserNameAvailable = false;
+            bool IsUserNameTaken = false;
             ShopaholicsEntities3 c = new ShopaholicsEntities3();
             string userName = Request["Name"];
             try
@@ -142,14 +142,14 @@ namespace Shopaholics.Controllers
 
                 if (user != null)
                 {
-                    IsUserNameAvailable = true;
+                    IsUserNameTaken = true;
                 }
             }
             catch (Exception e) {
-                IsUserNameAvailable = false;
+                IsUserNameTaken = false;
             }
 
-            return Json(IsUserNameAvailable, JsonRequestBehavior.AllowGet);
+            return Json(IsUserNameTaken, JsonRequestBehavior.AllowGet);
         }
         public ActionResult Register1(Customer c)
         {
