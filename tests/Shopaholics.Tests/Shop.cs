@@ -13,7 +13,8 @@ namespace Shopaholics.Tests
     public class Shop : IDisposable
     {
         private static readonly string Root = System.IO.Path.GetFullPath(AppContext.BaseDirectory + "../../../../..");
-        private static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:8080"), Timeout = TimeSpan.FromMinutes(3) };
+        public static readonly Uri Address = new Uri("http://127.0.0.1:8080");
+        private static readonly HttpClient Client = new HttpClient { BaseAddress = Address, Timeout = TimeSpan.FromMinutes(3) };
         private readonly Process start = Process.Start("bash", Root + "/start");
 
         public Shop()

@@ -114,7 +114,7 @@ namespace Shopaholics.Tests
         {
             var category = Unique("Cat");
             Send("/Admin/Cat", "Name", category);
-            Assert.Contains("action=\"/Admin/SignIn\"", new HttpClient().GetStringAsync("http://127.0.0.1:8080/Admin").Result);
+            Assert.Contains("action=\"/Admin/SignIn\"", new HttpClient { BaseAddress = Address }.GetStringAsync("/Admin").Result);
             Assert.Contains("action=\"/Admin/SignIn\"", Send("/Admin/SignIn", "Email", "admin", "Password", "bad"));
             Assert.Contains("href=\"/Admin/Category1?CategoryName=" + category + "\"", Send("/Admin/SignIn", "Email", "admin", "Password", "pw"));
             Assert.Equal("/Admin", Path);
